@@ -1,0 +1,38 @@
+using System.Windows;
+using DrasaRia;
+using DrasaRia.PLFile;
+using plcsim.LDFBD;
+
+namespace plcsim.LDFBD_Analog_base_EN
+{
+	/// <summary>
+	/// Factory registered by Main. cmd_move fetches it by the TypeId "MOVE", so both strings must
+	/// change together.
+	/// </summary>
+	public class gate_move_type : gate_type
+	{
+		public Main				m;
+
+		public gate_move_type ( Main M ) : base ( M.LF.The_plugin )
+		{
+			m = M;
+		}
+
+        /// <summary>
+        /// This function creates a new instance of the gate to be placed on a rung.
+        /// </summary>
+        /// <param name="Owner">The rung that will own the new gate.</param>
+		public override gate create ( rung Owner )
+		{
+			return new gate_move ( Owner, this, m );
+		}
+
+        /// <summary>
+        /// Each gate type has an IEC name to be stored in the PLF file. 
+        /// </summary>
+        public override string TypeId
+        {
+            get { return "MOVE"; }
+        }
+    }
+}
