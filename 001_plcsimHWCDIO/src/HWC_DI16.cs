@@ -1,5 +1,5 @@
 using System;
-using PLCsim;
+using plcsim;
 using DrasaRia.PLFile;
 
 namespace plcsim.HWC_DIO {

@@ -1,7 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using PLCsim;
+using plcsim;
 using DrasaRia.PLFile;
 
 namespace plcsim.HWC_DIO {
@@ -10,7 +10,7 @@ namespace plcsim.HWC_DIO {
 
 		public readonly Main plugin;
 
-		public HWC_DIO16_type(global::PLCsim.PLCsim sim, Main plugin) : base(sim) {
+		public HWC_DIO16_type(global::plcsim.PLCsim sim, Main plugin) : base(sim) {
 			this.plugin = plugin;
 		}
 	}

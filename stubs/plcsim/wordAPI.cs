@@ -1,0 +1,38 @@
+// Stand-in: the word API of the simulator host's file library.
+using System;
+using plcsim;
+
+namespace DrasaRia.PLFile.wordAPI {
+	/// <summary>
+	/// A reference to an INT IO that a block keeps; changing it calls back its owner.
+	/// </summary>
+	public class IOref_int {
+		readonly Action changed;
+		IO_int r;
+
+		public IOref_int(Action Changed) { changed = Changed; }
+
+		public IO_int R {
+			get { return r; }
+			set {
+				if (r != value) {
+					r = value;
+					if (changed != null) changed();
+				}
+			}
+		}
+
+		/// <summary>
+		/// Writes key and the reference; no IO is written as the empty name.
+		/// </summary>
+		public void save(plfile_save file, string key) {
+			file.writeId(key);
+			if (r != null) r.saveRef(file);
+			else file.writeString("");
+		}
+
+		public void saveIfValid(plfile_save file, string key) {
+			if (r != null) save(file, key);
+		}
+	}
+}
