@@ -143,6 +143,31 @@ namespace plcsim.LDFBD
       ForceRecalc();
     }
 
+    /// <summary>
+    /// Checked while the host shows physical IO names; a click toggles that setting.
+    /// </summary>
+    public class viewMenuItemShowPhysicalIOName : MenuItem
+    {
+      private Editor owner;
+      public viewMenuItemShowPhysicalIOName(Editor Owner)
+      {
+        owner = Owner;
+        SetBinding(HeaderProperty, LngConv.GetBinding(Owner.Prg.Plugin, "Lng", "ShowPhysicalIOName"));
+        SetBinding(IsCheckedProperty, new System.Windows.Data.Binding("ShowPhysicalIOName") { Source = Owner.Sim, Mode = System.Windows.Data.BindingMode.OneWay });
+      }
+
+      protected override void OnClick()
+      {
+        base.OnClick();
+        try
+        {
+          owner.prg.Sim.ShowPhysicalIOName = !owner.prg.Sim.ShowPhysicalIOName;
+        }
+        catch (Exception e)
+        { owner.prg.Sim.DisplayException(e); }
+      }
+    }
+
     public class viewMenuItemCommentNone : MenuItem
     {
       private Editor owner;

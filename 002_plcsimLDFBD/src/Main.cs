@@ -26,11 +26,15 @@ namespace plcsim.LDFBD {
 			AddGateCreator(new logic_and_type(this));
 			AddGateCreator(new logic_or_type(this));
 			
-			// Unknown or missing config values keep the LD_IL default. The comment mode is only
-			// written here, never read back.
+			// Unknown or missing config values keep the LD_IL and Right defaults.
 			switch (Sim.GetConfigString("PLCSIM_LDFBD_ViewIL")) {
 				case "0": viewMode = viewModes.LD; break;
 				case "1": viewMode = viewModes.LD_IL; break;
+			}
+			switch (Sim.GetConfigString("PLCSIM_LDFBD_ViewComment")) {
+				case "0": viewCommentMode = viewCommentModes.None; break;
+				case "1": viewCommentMode = viewCommentModes.Top; break;
+				case "2": viewCommentMode = viewCommentModes.Right; break;
 			}
 		}
 		

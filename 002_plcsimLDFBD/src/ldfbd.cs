@@ -96,6 +96,19 @@ namespace plcsim.LDFBD {
 			catch(Exception) { }//ignored
 		}
 
+		/// <summary>
+		/// Mirrors simulate: the gates show the state without writing IO.
+		/// </summary>
+		public override void monitor(object instData) {
+			try {
+			int cnt = rungs.Count;
+			
+			for (int I=0; I<cnt; I++)
+				if (rungs[I].Topgate!=null) rungs[I].Topgate.monitor(((object[])instData)[I], null);
+			}
+			catch(Exception) { }//ignored
+		}
+
 		public override void stopSim() {
 			try {
 			int cnt = rungs.Count;

@@ -35,6 +35,11 @@ namespace plcsim.LDFBD {
 			set { if (statusLDout!=value) { statusLDout=value; OnPropertyChanged("StatusLDout"); } }
 		}
 		
+		/// <summary>
+		/// A block is never selected on its own: it goes when its inputs are deleted.
+		/// </summary>
+		public override void deleteLD() { }
+
 		public override void setSelectionDragLD(FrameworkElement reference, double x1, double y1, double x2, double y2, pin_base parent) {
 			foreach (pin_bool p in src)
 				if (p.Signal!=null && p!=parent) p.Signal.setSelectionDragLD(reference, x1, y1, x2, y2, p);

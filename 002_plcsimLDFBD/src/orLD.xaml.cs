@@ -4,7 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.ComponentModel;
 
-using PLCsim;
+using plcsim;
 using System.Runtime.CompilerServices;
 
 namespace plcsim.LDFBD

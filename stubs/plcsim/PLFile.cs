@@ -38,9 +38,8 @@ namespace DrasaRia.PLFile {
 
 		public void Dispose() {
 			if (depth == 0) return;
-			if (!o.lineStart) token("\n");
-			o.w.Write(new string('\t', depth - 1));
-			token("}\n");
+			o.w.Write((o.lineStart ? "" : "\n") + new string('\t', depth - 1) + "}\n");
+			o.lineStart = true;
 		}
 	}
 
