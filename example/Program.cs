@@ -8,7 +8,7 @@ using plcsim.LDFBD;
 
 PLCsim sim = new PLCsim(IntPtr.Zero);
 sim.initLang();
-sim.Init("HWC_DIO { 16 } LDFBD { }");
+sim.Init("HWC_DIO { 16 } LDFBD { } LDFBD_Analog_base_EN { } LDFBD_Compare { } LDFBD_INCDEC { } LDFBD_Mitsubishi { } LDFBD_TRIG { }");
 sim.fileNew();
 
 foreach (PLCsimPlugin p in sim.Plugins) Console.WriteLine("plug-in      " + p.GetType().FullName);

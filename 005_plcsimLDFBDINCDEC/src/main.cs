@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using plcsim;
 using DrasaRia.PLFile;
+using DrasaRia.PLFile.wordAPI;
 using plcsim.LDFBD;
 
 namespace plcsim.LDFBD_INCDEC

@@ -78,8 +78,8 @@ namespace plcsim.LDFBD_TRIG {
       // real mode comes later from load or from cmd_trig.Click.
       mode=Mode;
       m=M;
-      this.Pin_in=new plcsim.LDFBD.pin_bool( this, plcsim.LDFBD.pin_base.direction.in1 );
-      this.Pin_Q=new plcsim.LDFBD.pin_bool( this, plcsim.LDFBD.pin_base.direction.out1 );
+      this.Pin_in=new plcsim.LDFBD.pin_bool( this, plcsim.LDFBD.pin_base.direction.input );
+      this.Pin_Q=new plcsim.LDFBD.pin_bool( this, plcsim.LDFBD.pin_base.direction.output );
       ld=new trigLD( this );
     } // End gate_trig
 
@@ -394,11 +394,11 @@ namespace plcsim.LDFBD_TRIG {
           owner.SelectedRung.Topgate=gate;
           break;
         case mode.selpin:
-          // calcMode has already shown that the selected pin is a pin_bool with direction in1 or
-          // out1; the cast relies on that.
+          // calcMode has already shown that the selected pin is a pin_bool with direction input or
+          // output; the cast relies on that.
           plcsim.LDFBD.pin_bool pin=(plcsim.LDFBD.pin_bool)owner.SelectedRung.TheSelectedPin;
           switch( pin.Dir ) {
-            case plcsim.LDFBD.pin_bool.direction.in1:
+            case plcsim.LDFBD.pin_bool.direction.input:
               // Move input on selected pin to new gate if exists
               if( pin.Signal!=null ) {
                 // An existing driver on the selected input is moved to the new gate's IN, so the
@@ -412,7 +412,7 @@ namespace plcsim.LDFBD_TRIG {
               // Connect top-level pin selected to new gate
               gate.Pin_Q.connect( pin );
               break;
-            case plcsim.LDFBD.pin_base.direction.out1:
+            case plcsim.LDFBD.pin_base.direction.output:
               // Move outputs from selected pin to new gate if any exists
               if( pin.Signal!=null ) {
                 // Only the first destination is moved, so other destinations of that output are
@@ -441,7 +441,7 @@ namespace plcsim.LDFBD_TRIG {
       if( owner.SelectedRung.TheSelectedPin!=null ) {
         plcsim.LDFBD.pin_bool pin=owner.SelectedRung.TheSelectedPin as plcsim.LDFBD.pin_bool;
         if( pin!=null ) {
-          if( pin.Dir==plcsim.LDFBD.pin_bool.direction.in1 || pin.Dir==plcsim.LDFBD.pin_bool.direction.out1 ) return mode.selpin;
+          if( pin.Dir==plcsim.LDFBD.pin_bool.direction.input || pin.Dir==plcsim.LDFBD.pin_bool.direction.output ) return mode.selpin;
         }
       }
       return mode.invalid;
