@@ -93,7 +93,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
             {
                 Q.Value = value;
                 if (RelatedIO is IO_counter) ((IO_counter)RelatedIO).setQval(value);
-                referenceNotify(Reference_Reason.Change);
+                referenceNotify(Reference_Reason.Changed);
             }
         }
 
@@ -103,7 +103,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
             // A change on the related counter's output is copied into this q before the display is
             // refreshed.
             if (relatedIO is IO_counter && instance == ((IO_counter)relatedIO).q) relatedIOchanged();
-            if (reason == Reference_Reason.Change)
+            if (reason == Reference_Reason.Changed)
             {
                 if (instance == q ||
                     (relatedIO is IO_counter && instance == ((IO_counter)relatedIO).q))

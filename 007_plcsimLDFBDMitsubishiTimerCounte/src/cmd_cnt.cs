@@ -36,7 +36,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
                     {
                         // On an input pin the counter goes in front of it: the former source feeds
                         // the counter's input, and the counter output drives the pin.
-                        case LDFBD.pin_base.direction.IN:
+                        case LDFBD.pin_base.direction.input:
                             if (pin_bool.Signal != null)
                             {
                                 LDFBD.pin_base src_pin = pin_bool.Signal.Src;
@@ -50,7 +50,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
                             break;
                         // On an output pin the counter goes after it; only the first destination
                         // of the signal is moved to the counter output.
-                        case LDFBD.pin_base.direction.OUT:
+                        case LDFBD.pin_base.direction.output:
                             if (pin_bool.Signal != null)
                             {
                                 LDFBD.pin_base dst_pin = pin_bool.Signal.Dst[0];
@@ -86,7 +86,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
                 LDFBD.pin_bool pin_bool = owner.SelectedRung.TheSelectedPin as LDFBD.pin_bool;
                 if (pin_bool != null)
                 {
-                    if (pin_bool.Dir == LDFBD.pin_base.direction.IN || pin_bool.Dir == LDFBD.pin_base.direction.OUT)
+                    if (pin_bool.Dir == LDFBD.pin_base.direction.input || pin_bool.Dir == LDFBD.pin_base.direction.output)
                     {
                         return mode.selpin;
                     }

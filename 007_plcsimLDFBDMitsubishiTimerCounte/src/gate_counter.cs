@@ -60,9 +60,9 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
             : base(Owner, Type)
         {
             this.m = M;
-            Pin_in = new pin_bool(this, pin_base.direction.IN);
-            Pin_Q = new pin_bool(this, pin_base.direction.OUT);
-            Pin_RST = new pin_bool(this, pin_base.direction.IN);
+            Pin_in = new pin_bool(this, pin_base.direction.input);
+            Pin_Q = new pin_bool(this, pin_base.direction.output);
+            Pin_RST = new pin_bool(this, pin_base.direction.input);
             ld = new counterLD(this);
         }
 
@@ -173,7 +173,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
         }
         public void IO_notify(IO instance, Reference_Reason reason)
         {
-            if (instance == io && reason == Reference_Reason.Name)
+            if (instance == io && reason == Reference_Reason.changeDescription)
             {
                 OutputText = io.Name;
                 Owner.OnModified();
@@ -365,8 +365,8 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
             sb.Append("OUT ");
             sb.Append((io == null) ? "??" : io.Name);
             if (pv == null) sb.Append("\nK ??");
-            else if (pv.Area == dataArea.Const) { sb.Append("\nK "); sb.Append(pv.Value.ToString()); }
-            else if (pv.Area == dataArea.Data) { sb.Append("\nD "); sb.Append(pv.Nr.ToString()); }
+            else if (pv.Area == dataArea.PLC_Integer_K) { sb.Append("\nK "); sb.Append(pv.Value.ToString()); }
+            else if (pv.Area == dataArea.PLC_Integer_D) { sb.Append("\nD "); sb.Append(pv.Nr.ToString()); }
             else throw new NotImplementedException();
             if (Pin_RST.Signal != null) { sb.Append('\n'); sb.Append(Pin_RST.Signal.Src.Owner.getIL()); }
             else sb.Append("\n?? ??");

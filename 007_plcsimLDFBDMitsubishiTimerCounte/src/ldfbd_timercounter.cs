@@ -308,7 +308,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter {
             switch (p.Dir) {
               // On an input pin the timer goes in front of it: the old source feeds the timer
               // input and the timer output drives the pin.
-              case pin_base.direction.In:
+              case pin_base.direction.input:
                 if (p.Signal != null) {
                   var src = p.Signal.Src;
                   if (src != null) {
@@ -320,7 +320,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter {
                 break;
               // On an output pin the timer goes after it, taking over the pin's first destination;
               // other destinations of that signal are not moved.
-              case pin_base.direction.Out:
+              case pin_base.direction.output:
                 if (p.Signal != null) {
                   var dst = p.Signal.Dst[0];
                   p.disconnect();
@@ -344,7 +344,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter {
       if (owner.SelectedRung.Topgate == null) return mode.top;
       if (owner.SelectedRung.TheSelectedPin != null) {
         var p = owner.SelectedRung.TheSelectedPin as pin_bool;
-        if (p != null && (p.Dir == pin_base.direction.In || p.Dir == pin_base.direction.Out)) {
+        if (p != null && (p.Dir == pin_base.direction.input || p.Dir == pin_base.direction.output)) {
           return mode.selpin;
         }
       }
@@ -368,8 +368,8 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter {
     public gate_timer(rung Owner, gate_type Type, Main M)
       : base(Owner, Type) {
       this.m = M;
-      this.Pin_in = new pin_bool(this, pin_base.direction.In);
-      this.Pin_Q = new pin_bool(this, pin_base.direction.Out);
+      this.Pin_in = new pin_bool(this, pin_base.direction.input);
+      this.Pin_Q = new pin_bool(this, pin_base.direction.output);
       this.ld = new timerLD(this);
     }
     public override void save(plfile_save file) {
@@ -455,7 +455,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter {
     }
 
     public void IO_notify(IO instance, Reference_Reason reason) {
-      if (instance == this.io && reason == Reference_Reason.Name) {
+      if (instance == this.io && reason == Reference_Reason.changeDescription) {
         this.OutputText = io.Name;
         Owner.OnModified();
       }
