@@ -60,14 +60,14 @@ namespace plcsim.Transfer_Mitsubishi_TimerCounter
             // byte is written to the rung.
             switch (io.Area)
             {
-                case dataArea.T:
+                case dataArea.PLC_Timer_M:
                     if (!((io is IO_timer) || (io is IO_bool)))
                         return false;
                     tr.writeRung((byte)'T');
                     if (!mon_T.ContainsKey(io.Nr))
                         mon_T.Add(io.Nr, io is IO_timer ? (IO_timer)io : (IO_timer)io.parent);
                     break;
-                case dataArea.C:
+                case dataArea.PLC_Counter_:
                     if (!((io is IO_counter) || (io is IO_bool)))
                         return false;
                     tr.writeRung((byte)'C');

@@ -7,13 +7,13 @@ namespace plcsim.Transfer_Mitsubishi_TimerCounter
     //default type constructors
     public class gate_timer : plcsim.LDFBD_Mitsubishi_TimerCounter.gate_timer
     {
-        public gate_timer(rung Owner, gate_type Type, Main M) : base(Owner, Type, M) { }
+        public gate_timer(rung Owner, gate_type Type, LDFBD_Mitsubishi_TimerCounter.Main M) : base(Owner, Type, M) { }
         public override void transfer(pin_base parent, transferRoutine tr)
         {
             transfer t = (transfer)tr;
             // Without an assigned IO, one is taken from the timer area, so the coil and the Q
             // contact below use the same number S.
-            IO S = IO != null ? IO : Sim.getIO((datatype)M.Type_timer, dataArea.TIM);
+            IO S = IO != null ? IO : Sim.getIO((datatype)M.Type_timer, dataArea.PLC_Timer_M);
             Pin_in.Signal.transfer(Pin_in, tr);
             t.writeRung(8);
             t.writeRung(0);
@@ -40,11 +40,11 @@ namespace plcsim.Transfer_Mitsubishi_TimerCounter
     }
     public class gate_counter : plcsim.LDFBD_Mitsubishi_TimerCounter.gate_counter
     {
-        public gate_counter(rung Owner, gate_type Type, Main M) : base(Owner, Type, M) { }
+        public gate_counter(rung Owner, gate_type Type, LDFBD_Mitsubishi_TimerCounter.Main M) : base(Owner, Type, M) { }
         public override void transfer(pin_base parent, transferRoutine tr)
         {
             transfer t = (transfer)tr;
-            IO S = IO != null ? IO : Sim.getIO((datatype)M.Type_counter, dataArea.CTR);
+            IO S = IO != null ? IO : Sim.getIO((datatype)M.Type_counter, dataArea.PLC_Counter_);
             Pin_in.Signal.transfer(Pin_in, tr);
             t.writeRung(8);
             t.writeRung(0);
