@@ -87,9 +87,10 @@ namespace plcsim {
 		/// </summary>
 		public virtual void trySetRunMode(runModes runMode) {
 			if (runMode == Run) return;
-			if (Run != runModes.stop && Program != null) Program.Lang.stopSim();
-			if (Run != runModes.stop)
+			if (Run != runModes.stop) {
+				if (Program != null) Program.Lang.stopSim();
 				foreach (physicalIOgenerator g in IO_generator) g.stopSim();
+			}
 			instData = null;
 			if (runMode != runModes.stop && Program != null) {
 				int index = 0;
