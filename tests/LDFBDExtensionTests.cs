@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using System.Reflection;
+using System.Resources;
 using plcsim;
 using plcsim.LDFBD;
 using Xunit;
@@ -28,6 +30,15 @@ namespace Tests {
 
 				var e = Assert.Throws<Exception>(() => Host.Start(part.name + " { }"));
 				Assert.Equal("Plugin " + part.name + " depends on plugin LDFBD", e.Message);
+			}
+		}
+
+		[Fact]
+		public void EachPartPacksItsCommandTemplatesWhereItMergesThemFrom() {
+			foreach (string name in new[] { "LDFBD", "LDFBD_Analog_base_EN", "LDFBD_Compare", "LDFBD_INCDEC", "LDFBD_Mitsubishi_TimerCounter", "LDFBD_TRIG" }) {
+				Assembly asm = Assembly.Load(name);
+				using (ResourceReader reader = new ResourceReader(asm.GetManifestResourceStream(name + ".g.resources")))
+					Assert.Contains("resources.baml", reader.Cast<System.Collections.DictionaryEntry>().Select(e => (string)e.Key));
 			}
 		}
 	}
