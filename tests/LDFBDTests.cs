@@ -48,11 +48,14 @@ namespace Tests {
 		}
 
 		[Fact]
-		public void AFileOfANewerVersionIsRefused() {
+		public void AFileOfANewerVersionOrWithAnUnknownElementIsRefused() {
 			PLCsim sim = Host.Start("LDFBD { }");
 			ldfbd prg = (ldfbd)sim.Program.Lang;
 			var e = Assert.Throws<InvalidDataException>(() => prg.load(new plfile_load("{ 1 { } }")));
 			Assert.StartsWith("The program was saved by a newer version", e.Message);
+			// An element of a part that is not loaded; a nested one needs a gate around it (WPF).
+			e = Assert.Throws<InvalidDataException>(() => prg.load(new plfile_load("{ 0 { top Nonsense { } } }")));
+			Assert.StartsWith("Unknown entry in the file: unknown element Nonsense (line 1", e.Message);
 		}
 	}
 }

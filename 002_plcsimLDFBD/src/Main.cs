@@ -46,11 +46,12 @@ namespace plcsim.LDFBD {
 		}
 		
 		/// <summary>
-		/// Throws KeyNotFoundException for an unregistered TypeId, such as an unknown gate type in
-		/// a file.
+		/// Returns null for an unregistered TypeId, such as an unknown gate type in a file.
 		/// </summary>
 		public gate_type GetGateCreator(string id) {
-			return gate_creators[id];
+			gate_type creator;
+			gate_creators.TryGetValue(id, out creator);
+			return creator;
 		}
 		
 		public viewModes ViewMode {

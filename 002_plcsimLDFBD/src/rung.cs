@@ -180,7 +180,10 @@ namespace plcsim.LDFBD {
 								break;
 							case "top":
 								string id = f.readId();
-								gate g = owner.Plugin.GetGateCreator(id).create(this);
+								gate_type type = owner.Plugin.GetGateCreator(id);
+								if (type == null)
+									f.error(Sim.Lng.GetString("Err_LoadUnknown") + " " + string.Format(owner.Plugin.Lng.GetString("ErrLoadUnknownGate"), id));
+								gate g = type.create(this);
 								using (plfile_load f2 = f.startBlock(true)) {
 									while (f2.findNext()) {
 										string command = f2.readId();
