@@ -65,23 +65,29 @@ namespace plcsim {
 
 	/// <summary>
 	/// Shows the bound IO's name; while IsEditing a text box takes a new name, which is resolved
-	/// like a name in a file and set back through the binding (through its converter where it has
-	/// one).
+	/// like a name in a file and set back through the binding, or, where the bound source is an
+	/// IOref_int, into that reference's R (the control follows that reference's changes).
 	/// </summary>
 	public class IOeditCtrl : UserControl {
 		public static readonly DependencyProperty IOProperty = DependencyProperty.Register(
-			"IO", typeof(IO), typeof(IOeditCtrl), new PropertyMetadata(null, (d, e) => ((IOeditCtrl)d).showName()));
+			"IO", typeof(IO), typeof(IOeditCtrl), new PropertyMetadata(null, (d, e) => { ((IOeditCtrl)d).followRef(); ((IOeditCtrl)d).showName(); }));
 
 		readonly TextBlock text = new TextBlock();
 		readonly TextBox edit = new TextBox { Visibility = Visibility.Collapsed, MinWidth = 40 };
 		PLCsim shownSim;
+		IOref_int shownRef;
+		bool focusOnLoad;
 
 		public IOeditCtrl() {
 			Grid g = new Grid();
 			g.Children.Add(text);
 			g.Children.Add(edit);
 			Content = g;
-			text.MouseLeftButtonDown += (s, e) => { if (e.ClickCount > 1) IsEditing = true; };
+			text.MouseLeftButtonDown += (s, e) => { if (e.ClickCount > 1) { IsEditing = true; e.Handled = true; } };
+			Loaded += (s, e) => {
+				followRef();
+				if (focusOnLoad) { focusOnLoad = false; focusEdit(); }
+			};
 			edit.LostFocus += (s, e) => commit();
 			edit.KeyDown += (s, e) => {
 				if (e.Key == Key.Return) commit();
@@ -99,8 +105,14 @@ namespace plcsim {
 			set {
 				edit.Visibility = value ? Visibility.Visible : Visibility.Collapsed;
 				text.Visibility = value ? Visibility.Collapsed : Visibility.Visible;
-				if (value) { edit.Text = text.Text; edit.Focus(); edit.SelectAll(); }
+				if (value) { edit.Text = text.Text; if (IsLoaded) focusEdit(); }
+				focusOnLoad = value && !IsLoaded;
 			}
+		}
+
+		void focusEdit() {
+			edit.Focus();
+			edit.SelectAll();
 		}
 
 		PLCsim sim {
@@ -127,10 +139,39 @@ namespace plcsim {
 		}
 
 		/// <summary>
+		/// The IOref_int the binding shows: the resolved source's property, or the data item where
+		/// the path is empty.
+		/// </summary>
+		static IOref_int boundRef(BindingExpression be) {
+			if (be == null) return null;
+			if (be.ResolvedSource != null && be.ResolvedSourcePropertyName != null)
+				return be.ResolvedSource.GetType().GetProperty(be.ResolvedSourcePropertyName).GetValue(be.ResolvedSource, null) as IOref_int;
+			return be.DataItem as IOref_int;
+		}
+
+		/// <summary>
+		/// Follows the changes of the shown reference's R, such as a block's load setting it after
+		/// its view was bound.
+		/// </summary>
+		void followRef() {
+			IOref_int r = boundRef(GetBindingExpression(IOProperty));
+			if (r == shownRef) return;
+			if (shownRef != null) shownRef.PropertyChanged -= refChanged;
+			if ((shownRef = r) != null) shownRef.PropertyChanged += refChanged;
+			refChanged(null, null);
+		}
+
+		void refChanged(object sender, PropertyChangedEventArgs e) {
+			BindingExpression be = GetBindingExpression(IOProperty);
+			if (be != null) be.UpdateTarget();
+		}
+
+		/// <summary>
 		/// The wanted type comes from the bound IO, else from the bound property.
 		/// </summary>
 		datatype wantedType(PLCsim s, BindingExpression be) {
 			if (IO != null) return IO.Type;
+			if (boundRef(be) != null) return s.Type_int;
 			Type t = null;
 			if (be != null && be.ResolvedSource != null && be.ResolvedSourcePropertyName != null)
 				t = be.ResolvedSource.GetType().GetProperty(be.ResolvedSourcePropertyName).PropertyType;
@@ -148,10 +189,8 @@ namespace plcsim {
 				BindingExpression be = GetBindingExpression(IOProperty);
 				IO io = edit.Text.Trim() == "" ? null : s.findIO(wantedType(s, be), edit.Text.Trim(), null);
 				if (io == null && edit.Text.Trim() != "") throw new ArgumentException(s.Lng.GetString("Err_LoadUnknown") + " " + edit.Text);
-				if (be != null && be.ParentBinding.Converter != null) {
-					be.ParentBinding.Converter.ConvertBack(io, typeof(object), be.ParentBinding.ConverterParameter, CultureInfo.CurrentCulture);
-					be.UpdateTarget();
-				}
+				IOref_int r = boundRef(be);
+				if (r != null) r.R = (IO_int)io;
 				else {
 					SetCurrentValue(IOProperty, io);
 					if (be != null) be.UpdateSource();

@@ -1,16 +1,20 @@
 // Stand-in: the word API of the simulator host's file library.
 using System;
+using System.ComponentModel;
 using plcsim;
 
 namespace DrasaRia.PLFile.wordAPI {
 	/// <summary>
-	/// A reference to an INT IO that a block keeps; changing it calls back its owner.
+	/// A reference to an INT IO that a block keeps; changing it calls back its owner and tells of
+	/// the change of R.
 	/// </summary>
-	public class IOref_int {
+	public class IOref_int : INotifyPropertyChanged {
 		readonly Action changed;
 		IO_int r;
 
 		public IOref_int(Action Changed) { changed = Changed; }
+
+		public event PropertyChangedEventHandler PropertyChanged;
 
 		public IO_int R {
 			get { return r; }
@@ -18,6 +22,7 @@ namespace DrasaRia.PLFile.wordAPI {
 				if (r != value) {
 					r = value;
 					if (changed != null) changed();
+					if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs("R"));
 				}
 			}
 		}
