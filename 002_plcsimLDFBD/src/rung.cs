@@ -133,13 +133,15 @@ namespace plcsim.LDFBD {
 		}
 
 		/// <summary>
-		/// Selects every gate whose view meets the rectangle between the two points.
+		/// Selects every gate whose view meets the rectangle between the two points. The gates add
+		/// themselves before their flags are set, so the tools are refreshed once more after that.
 		/// </summary>
 		public void setSelectionDragLD(FrameworkElement reference, Point from, Point to) {
 			clearSelectionLD();
 			if (topgate != null)
 				topgate.setSelectionDragLD(reference, Math.Min(from.X, to.X), Math.Min(from.Y, to.Y), Math.Max(from.X, to.X), Math.Max(from.Y, to.Y), null);
 			foreach (gate g in selectedLD) g.SelectedGateLD = true;
+			updateTools();
 		}
 
 		void updateTools() {

@@ -197,10 +197,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
         public bool StatusLDin { get { return statusLDin; } set { if (statusLDin != value) { statusLDin = value; OnPropertyChanged("StatusLDin"); } } }
         public bool StatusLDrst { get { return statusLDrst; } set { if (statusLDrst != value) { statusLDrst = value; OnPropertyChanged("StatusLDrst"); } } }
         public bool StatusLDout { get { return statusLDout; } set { if (statusLDout != value) { statusLDout = value; OnPropertyChanged("StatusLDout"); } } }
-        /// <summary>
-        /// The property name raised here starts lowercase, unlike the property itself.
-        /// </summary>
-        public double StatusTE { get { return statusTE; } set { if (statusTE != value) { statusTE = value; OnPropertyChanged("statusTE"); } } }
+        public double StatusTE { get { return statusTE; } set { if (statusTE != value) { statusTE = value; OnPropertyChanged("StatusTE"); } } }
         public override void deleteLD()
         {
             deleteGateConnectLD(Pin_in, Pin_Q);

@@ -546,7 +546,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter {
       set {
         if (statusTE != value) {
           statusTE = value;
-          OnPropertyChanged("statusTE");
+          OnPropertyChanged("StatusTE");
         }
       }
     }
