@@ -8,11 +8,11 @@ using Xunit;
 
 namespace Tests {
 	public class TransferTimerCounterTests {
-		const string parts = "LDFBD { } LDFBD_Mitsubishi_TimerCounter { } Transfer_Mitsubishi { } Transfer_Mitsubishi_TimerCounter { }";
+		const string parts = "LDFBD { } LDFBD_Mitsubishi { } LDFBD_Mitsubishi_TimerCounter { } Transfer_Mitsubishi { } Transfer_Mitsubishi_TimerCounter { }";
 
 		static transfer start(out plcsim.LDFBD_Mitsubishi_TimerCounter.Main m) {
 			PLCsim sim = Host.Start(parts);
-			m = (plcsim.LDFBD_Mitsubishi_TimerCounter.Main)sim.Plugins[1];
+			m = (plcsim.LDFBD_Mitsubishi_TimerCounter.Main)sim.Plugins[2];
 			return (transfer)sim.Current_transferRoutine;
 		}
 
@@ -22,11 +22,11 @@ namespace Tests {
 			plcsim.LDFBD.Main ldfbd = ((ldfbd_type)sim.Language_types.Single()).The_plugin;
 			Assert.IsType<plcsim.Transfer_Mitsubishi_TimerCounter.gate_timer_type>(ldfbd.GetGateCreator("Timer_M"));
 			Assert.IsType<plcsim.Transfer_Mitsubishi_TimerCounter.gate_counter_type>(ldfbd.GetGateCreator("Counter_M"));
-			Assert.Same(sim.Plugins[3], ((transfer)sim.Current_transferRoutine).IOtransferRoutines.Single());
+			Assert.Same(sim.Plugins[4], ((transfer)sim.Current_transferRoutine).IOtransferRoutines.Single());
 
-			var e = Assert.Throws<Exception>(() => Host.Start("LDFBD { } LDFBD_Mitsubishi_TimerCounter { } Transfer_Mitsubishi_TimerCounter { }"));
+			var e = Assert.Throws<Exception>(() => Host.Start("LDFBD { } LDFBD_Mitsubishi { } LDFBD_Mitsubishi_TimerCounter { } Transfer_Mitsubishi_TimerCounter { }"));
 			Assert.Equal("Plugin Transfer_Mitsubishi_TimerCounter depends on plugin Transfer_Mitsubishi", e.Message);
-			e = Assert.Throws<Exception>(() => Host.Start("LDFBD { } Transfer_Mitsubishi { } Transfer_Mitsubishi_TimerCounter { }"));
+			e = Assert.Throws<Exception>(() => Host.Start("LDFBD { } LDFBD_Mitsubishi { } Transfer_Mitsubishi { } Transfer_Mitsubishi_TimerCounter { }"));
 			Assert.Equal("Plugin Transfer_Mitsubishi_TimerCounter depends on plugin LDFBD_Mitsubishi_TimerCounter", e.Message);
 		}
 
@@ -40,9 +40,10 @@ namespace Tests {
 			tr.InitIOtransfer();
 			tr.startRung();
 			tr.transferIO(t5);
+			tr.transferIO(m.Sim.findIO(m.Sim.Type_int, "K50", null));
 			tr.transferIO(c300.Q);
 			tr.endRung();
-			Assert.Equal(new byte[] { (byte)'T', 5, 0, (byte)'C', 0x2C, 1 }, tr.Rungs.Single());
+			Assert.Equal(new byte[] { (byte)'T', 5, 0, (byte)'K', 50, 0, (byte)'C', 0x2C, 1 }, tr.Rungs.Single());
 
 			foreach (char device in "TC") {
 				tr.PLC[(short)device, comwrapper.MI_CONT] = new byte[0x1000];

@@ -1,6 +1,7 @@
 // Stand-in: the Mitsubishi transfer plug-in that part 010 extends, with the PLC behind it as an
-// in-memory image. It writes each rung of an LD/FBD program as bytes, asks its IO routines to
-// encode the operands, and reads monitored values back from the image.
+// in-memory image. It writes each rung of an LD/FBD program as bytes (its own versions of
+// LDFBD_Mitsubishi's bit gates write their instructions), encodes the operands of the host's own
+// areas and asks its IO routines for the others, and reads monitored values back from the image.
 using System;
 using System.Collections.Generic;
 using plcsim.LDFBD;
@@ -8,6 +9,7 @@ using plcsim.LDFBD;
 namespace plcsim.Transfer_Mitsubishi {
 	public class Main : PLCsimPlugin {
 		ldfbd_type lf;
+		LDFBD_Mitsubishi.Main lfm;
 
 		public Main(PLCsim Sim, DrasaRia.PLFile.plfile_load init) : base(Sim) {
 			foreach (lang_type l in Sim.Language_types)
@@ -15,10 +17,20 @@ namespace plcsim.Transfer_Mitsubishi {
 					break;
 			if (lf == null)
 				throw new Exception("Plugin Transfer_Mitsubishi depends on plugin LDFBD");
+			foreach (PLCsimPlugin p in Sim.Plugins)
+				if ((lfm = p as LDFBD_Mitsubishi.Main) != null)
+					break;
+			if (lfm == null)
+				throw new Exception("Plugin Transfer_Mitsubishi depends on plugin LDFBD_Mitsubishi");
 			Sim.Current_transferRoutine = new transfer(Sim);
+			lf.The_plugin.AddGateCreator(new InGate_bool_type(this));
+			lf.The_plugin.AddGateCreator(new OutGate_bool_type(this));
+			lf.The_plugin.AddGateCreator(new logic_and_type(this));
+			lf.The_plugin.AddGateCreator(new logic_or_type(this));
 		}
 
 		public ldfbd_type LF { get { return lf; } }
+		public LDFBD_Mitsubishi.Main LFM { get { return lfm; } }
 	}
 
 	/// <summary>
@@ -84,12 +96,61 @@ namespace plcsim.Transfer_Mitsubishi {
 		public void endRung() { Rungs.Add(rung.ToArray()); rung = null; }
 
 		/// <summary>
-		/// Hands the operand to the first routine that takes it.
+		/// The letters of the host's own areas.
+		/// </summary>
+		static readonly Dictionary<dataArea, char> ownAreas = new Dictionary<dataArea, char> {
+			{ dataArea.I, 'I' }, { dataArea.Q, 'Q' }, { dataArea.PLC_Integer_D, 'D' }, { dataArea.PLC_Integer_K, 'K' }
+		};
+
+		/// <summary>
+		/// Writes an operand of the host's own areas as its letter and a 16-bit number, low byte
+		/// first (a K constant's value, else the IO's number), the form part 010 writes T and C in.
+		/// Any other operand goes to the first routine that takes it.
 		/// </summary>
 		public void transferIO(IO io) {
+			char letter;
+			if (io != null && io.Owner == null && ownAreas.TryGetValue(io.Area, out letter)) {
+				int value = io.Area == dataArea.PLC_Integer_K ? ((IO_int)io).Value : (int)io.Nr;
+				writeRung((byte)letter);
+				writeRung((byte)(value & 0xff));
+				writeRung((byte)((value >> 8) & 0xff));
+				return;
+			}
 			foreach (IOtransferRoutine r in IOtransferRoutines)
 				if (r.IOtransfer(io, this)) return;
 			throw new InvalidOperationException("No transfer for " + (io == null ? "??" : io.Name));
+		}
+
+		/// <summary>
+		/// An instruction's 2-byte code.
+		/// </summary>
+		public void writeInstruction(instruction code) {
+			writeRung((byte)code);
+			writeRung(0);
+		}
+
+		public void writeInstruction(instruction code, IO operand) {
+			writeInstruction(code);
+			transferIO(operand);
+		}
+
+		/// <summary>
+		/// The inputs of an AND or OR as LDFBD_Mitsubishi's getIL lists them: the first input's
+		/// source writes itself; a later contact folds into one instruction with its operand, any
+		/// other later source writes itself and is merged with the block instruction.
+		/// </summary>
+		public void transferInputs(logic g, instruction plain, instruction inverted, instruction block) {
+			bool first = true;
+			foreach (pin_bool P in g.Src)
+				if (P.Signal != null && P.Signal.Src != null) {
+					LDFBD_Mitsubishi.InGate_bool contact = P.Signal.Src.Owner as LDFBD_Mitsubishi.InGate_bool;
+					if (first || contact == null) {
+						P.Signal.Src.Owner.transfer(P.Signal.Src, this);
+						if (!first) writeInstruction(block);
+					}
+					else writeInstruction(contact.Inverted ? inverted : plain, contact.IO);
+					first = false;
+				}
 		}
 
 		public void InitIOtransfer() {
@@ -98,7 +159,8 @@ namespace plcsim.Transfer_Mitsubishi {
 		}
 
 		/// <summary>
-		/// Writes every rung that has a top gate, starting from that gate.
+		/// Writes every rung that has a top gate, starting from that gate. A timer or counter
+		/// leaves a rung open for what its output feeds; where that is nothing, it is not written.
 		/// </summary>
 		public void transferProgram(ldfbd prg) {
 			InitIOtransfer();
@@ -106,7 +168,7 @@ namespace plcsim.Transfer_Mitsubishi {
 				if (r.Topgate == null) continue;
 				startRung();
 				r.Topgate.transfer(null, this);
-				endRung();
+				if (rung.Count > 0) endRung();
 			}
 		}
 
