@@ -171,7 +171,6 @@ namespace plcsim {
 		/// </summary>
 		datatype wantedType(PLCsim s, BindingExpression be) {
 			if (IO != null) return IO.Type;
-			if (boundRef(be) != null) return s.Type_int;
 			Type t = null;
 			if (be != null && be.ResolvedSource != null && be.ResolvedSourcePropertyName != null)
 				t = be.ResolvedSource.GetType().GetProperty(be.ResolvedSourcePropertyName).PropertyType;
@@ -187,9 +186,9 @@ namespace plcsim {
 			if (s == null || s.PrintOrRun) { showName(); return; }
 			try {
 				BindingExpression be = GetBindingExpression(IOProperty);
-				IO io = edit.Text.Trim() == "" ? null : s.findIO(wantedType(s, be), edit.Text.Trim(), null);
-				if (io == null && edit.Text.Trim() != "") throw new ArgumentException(s.Lng.GetString("Err_LoadUnknown") + " " + edit.Text);
 				IOref_int r = boundRef(be);
+				IO io = edit.Text.Trim() == "" ? null : s.findIO(r != null ? s.Type_int : wantedType(s, be), edit.Text.Trim(), null);
+				if (io == null && edit.Text.Trim() != "") throw new ArgumentException(s.Lng.GetString("Err_LoadUnknown") + " " + edit.Text);
 				if (r != null) r.R = (IO_int)io;
 				else {
 					SetCurrentValue(IOProperty, io);
