@@ -18,7 +18,11 @@ namespace plcsim.LDFBD {
 
 		public rung(ldfbd Owner) : base(Owner.Sim) {
 			owner = Owner;
-			selectedLD.CollectionChanged += (s, e) => updateTools();
+			selectedLD.CollectionChanged += (s, e) => {
+				// a gate joining the selection makes this rung the editor's selected rung
+				if (e.NewItems != null && owner.The_editor != null) owner.The_editor.rungList.SelectedItem = this;
+				updateTools();
+			};
 		}
 
 		public ldfbd Owner { get { return owner; } }
