@@ -134,7 +134,7 @@ namespace plcsim.LDFBD {
 
             // This pin is left out of the block, since its own gate is the one doing the writing.
             using (plfile_save file2 = file.startBlock()) {
-                if (signal.Src != this) {
+                if (signal.Src != null && signal.Src != this) {
                     signal.Src.save_helper(file2);
                 }
                 foreach (pin_base pin in signal.Dst) {
