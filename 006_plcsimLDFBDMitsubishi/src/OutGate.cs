@@ -18,7 +18,7 @@ namespace plcsim.LDFBD_Mitsubishi {
         SB.Append(Pin.Signal.Src.Owner.getIL());
       else
         SB.Append("?? ??");
-      foreach(plcsim.LDFBD.pin_base P in Pin.Signal.Dst) {
+      foreach(plcsim.LDFBD.pin_base P in Pin.Signal.Dst) if(P.Owner is OutGate_bool) {
         SB.Append('\n');
         SB.Append((((OutGate_bool)P.Owner).SetReset?(((OutGate_bool)P.Owner).Inverted?"RST ":"SET "):(((OutGate_bool)P.Owner).Inverted?"OUTI ":"OUT "))
                   +(((OutGate_bool)P.Owner).IO==null?"??":((OutGate_bool)P.Owner).IO.Name));
