@@ -205,9 +205,7 @@ namespace plcsim.LDFBD_TRIG {
       set { 
         if( statusTE!=value ) {
           statusTE=value;
-          // The notification name uses a lowercase s and differs from the property name, so
-          // bindings on "StatusTE" are not notified.
-          OnPropertyChanged( "statusTE" );
+          OnPropertyChanged( "StatusTE" );
         }
       }
     } // End StatusTE
@@ -269,9 +267,14 @@ namespace plcsim.LDFBD_TRIG {
     public override void monitor( object instData, plcsim.LDFBD.pin_base parent ) {
       // Shows state of inputs and output
       int pos=0;
-      // Only the gate's own slot is read; the values are the ones simulate stored on the last
-      // scan.
+      // The values are the ones simulate stored on the last scan; the connected gates are
+      // monitored in the slot order of simulate.
       gate_trig_inst_data id=(gate_trig_inst_data)((object[])instData)[pos++];
+      if( pin_in.Signal!=null && pin_in!=parent ) pin_in.Signal.monitor( ((object[])instData)[pos++], pin_in );
+      if( Pin_Q.Signal!=null ) {
+        ((plcsim.LDFBD.signal_bool)Pin_Q.Signal).V=id.last_q;
+        if( Pin_Q!=parent ) Pin_Q.Signal.monitor( ((object[])instData)[pos++], Pin_Q );
+      }
       if( Owner.Owner.dispInstance ) {
         StatusLDin=id.last_in;
         StatusLDout=id.last_q;
