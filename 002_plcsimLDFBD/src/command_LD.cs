@@ -601,10 +601,9 @@ namespace plcsim.LDFBD
                                     {
                                         logic_and and = (logic_and)p.Signal.Dst[0].Owner;
                                         pin_bool x = new pin_bool(and, pin_base.direction.input);
-                                        // Index 1 places the new contact right after the first
-                                        // series input, just behind the selected output in the
-                                        // usual case.
-                                        and.Src.Insert(1, x);
+                                        // The new contact goes right after the input that the
+                                        // selected output feeds.
+                                        and.Src.Insert(and.Src.IndexOf((pin_bool)p.Signal.Dst[0]) + 1, x);
                                         x.connect(((contactGate_bool)c).Pin);
                                     }
                                 }
