@@ -57,7 +57,7 @@ namespace plcsim.LDFBD {
         /// </summary>
         public virtual object getInstData(pin_base Pin) {
             int p = 0;
-            if (Pin != src)
+            if (Pin != src && src != null)
                 p++;
             foreach (pin_base pin in dst) {
                 if (pin != Pin)
@@ -65,9 +65,7 @@ namespace plcsim.LDFBD {
             }
             object[] instData = new object[p];
             p = 0;
-            if (Pin != src) {
-                // This dereferences src without a null check, so these walks expect a signal
-                // reached from a destination to have a source.
+            if (Pin != src && src != null) {
                 instData[p++] = src.Owner.getInstData(src);
             }
             foreach (pin_base pin in dst) {
@@ -80,7 +78,7 @@ namespace plcsim.LDFBD {
         public void simulate(object instData, pin_base Pin) {
             int p = 0;
             object[] instDataArr = (object[])instData;
-            if (Pin != src) {
+            if (Pin != src && src != null) {
                 src.Owner.simulate(instDataArr[p++], src);
             }
             foreach (pin_base pin in dst) {
@@ -90,7 +88,7 @@ namespace plcsim.LDFBD {
         }
 
         public virtual void stopSim(pin_base Pin) {
-            if (Pin != src) {
+            if (Pin != src && src != null) {
                 src.Owner.stopSim(src);
             }
             foreach (pin_base pin in dst) {
@@ -102,7 +100,7 @@ namespace plcsim.LDFBD {
         public void monitor(object instData, pin_base Pin) {
             int p = 0;
             object[] instDataArr = (object[])instData;
-            if (Pin != src) {
+            if (Pin != src && src != null) {
                 src.Owner.monitor(instDataArr[p++], src);
             }
             foreach (pin_base pin in dst) {
@@ -112,7 +110,7 @@ namespace plcsim.LDFBD {
         }
 
         public void transfer(pin_base Pin, transferRoutine tr) {
-            if (Pin != src) {
+            if (Pin != src && src != null) {
                 src.Owner.transfer(src, tr);
             }
             foreach (pin_base pin in dst) {
@@ -121,9 +119,6 @@ namespace plcsim.LDFBD {
             }
         }
 
-        /// <summary>
-        /// Unlike the simulation walks, this one allows a signal with no source.
-        /// </summary>
         public void setSelectionDragLD(FrameworkElement reference, double x1, double y1, double x2, double y2, pin_base Pin) {
             if (Pin != src && src != null) {
                 src.Owner.setSelectionDragLD(reference, x1, y1, x2, y2, src);

@@ -357,7 +357,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
         public override string getIL()
         {
             StringBuilder sb = new StringBuilder();
-            if (Pin_in.Signal != null) { sb.Append(Pin_in.Signal.Src.Owner.getIL()); sb.Append('\n'); }
+            if (Pin_in.Signal != null && Pin_in.Signal.Src != null) { sb.Append(Pin_in.Signal.Src.Owner.getIL()); sb.Append('\n'); }
             else sb.Append("?? ??\n");
             sb.Append("OUT ");
             sb.Append((io == null) ? "??" : io.Name);
@@ -365,7 +365,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
             else if (pv.Area == dataArea.PLC_Integer_K) { sb.Append("\nK "); sb.Append(pv.Value.ToString()); }
             else if (pv.Area == dataArea.PLC_Integer_D) { sb.Append("\nD "); sb.Append(pv.Nr.ToString()); }
             else throw new NotImplementedException();
-            if (Pin_RST.Signal != null) { sb.Append('\n'); sb.Append(Pin_RST.Signal.Src.Owner.getIL()); }
+            if (Pin_RST.Signal != null && Pin_RST.Signal.Src != null) { sb.Append('\n'); sb.Append(Pin_RST.Signal.Src.Owner.getIL()); }
             else sb.Append("\n?? ??");
             sb.Append("\nRST ");
             sb.Append((io == null) ? "??" : io.Name);

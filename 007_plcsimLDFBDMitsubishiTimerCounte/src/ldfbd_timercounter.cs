@@ -666,7 +666,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter {
     /// </summary>
     public override string getIL() {
       StringBuilder res = new StringBuilder();
-      if (this.Pin_in.Signal != null) {
+      if (this.Pin_in.Signal != null && Pin_in.Signal.Src != null) {
         res.Append(Pin_in.Signal.Src.Owner.getIL());
         res.Append('\n');
       }
