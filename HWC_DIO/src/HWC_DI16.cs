@@ -15,7 +15,7 @@ namespace plcsim.HWC_DIO {
 			for (int a = 0; a < 2; a++) {
 				byte v = data[offset + a];
 				for (int b = 0; b < 8; b++)
-					io[a * 8 + b].Value = (v & (1 << b)) == 0 ? false : true;
+					io[a * 8 + b].Value = (v & (1 << b)) != 0;
 			}
 		}
 

@@ -10,7 +10,7 @@ namespace plcsim.HWC_DIO {
 
 		public readonly Main plugin;
 
-		public HWC_DIO16_type(global::plcsim.PLCsim sim, Main plugin) : base(sim) {
+		public HWC_DIO16_type(PLCsim sim, Main plugin) : base(sim) {
 			this.plugin = plugin;
 		}
 	}
@@ -63,7 +63,7 @@ namespace plcsim.HWC_DIO {
 
 		public override string DisplayIOBase {
 			// Shows the first and last mapped bit, with ?? for an unresolved handle.
-			get { return String.Format("{0}\n...\n{1}", io[0] == null ? "??" : ((IO)io[0]).Name, io[15] == null ? "??" : ((IO)io[15]).Name); }
+			get { return String.Format("{0}\n...\n{1}", io[0] == null ? "??" : io[0].Name, io[15] == null ? "??" : io[15].Name); }
 		}
 
 		public override FrameworkElement Settings {

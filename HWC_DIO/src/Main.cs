@@ -5,7 +5,7 @@ namespace plcsim.HWC_DIO {
 
 	public class Main : PLCsimPlugin {
 
-		public Main(global::plcsim.PLCsim Sim, plfile_load init) : base(Sim) {
+		public Main(PLCsim Sim, plfile_load init) : base(Sim) {
 
 			Sim.HWmodule_types.Add(new HWC_DI16_type(Sim, this));
 			Sim.HWmodule_types.Add(new HWC_DO16_type(Sim, this));
