@@ -5,23 +5,6 @@ using System.Windows.Controls.Primitives;
 using plcsim;
 namespace plcsim.LDFBD
 {
-    public interface ldfbd_edit_extension
-    {
-        void beginEdit(Editor newEdit);
-        void endEdit(Editor newEdit);
-        
-    }
-    public enum viewModes
-    {
-        LD,
-        LD_IL
-    }
-    public enum viewCommentModes
-    {
-        None,
-        Top,
-        Right
-    }
     /// <summary>
     /// Interaction logic for topSignalLD.xaml
     /// </summary>
@@ -60,11 +43,5 @@ namespace plcsim.LDFBD
                 PropertyChanged(this, new PropertyChangedEventArgs(propertyName));
         }
         #endregion
-    }
-    public interface contactGate_bool
-    {
-        pin_bool Pin { get; set; }
-        bool SelectedPinILD { get; set; }
-        bool SelectedPinOLD { get; set; }
     }
 }

@@ -1,0 +1,14 @@
+namespace plcsim.LDFBD
+{
+    public enum viewModes
+    {
+        LD,
+        LD_IL
+    }
+    public enum viewCommentModes
+    {
+        None,
+        Top,
+        Right
+    }
+}
