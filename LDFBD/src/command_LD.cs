@@ -19,7 +19,7 @@ namespace plcsim.LDFBD
             // if the rung has content.
             if (owner.SelectedRung.SelectedLD.Count == 0)
             {
-                if (owner.SelectedRung.Topgate != null && System.Windows.MessageBox.Show(base.owner.Prg.Plugin.Lng.GetString("DeleteAll"), "", MessageBoxButton.YesNo) != MessageBoxResult.Yes) return;
+                if (owner.SelectedRung.Topgate != null && System.Windows.MessageBox.Show(owner.Prg.Plugin.Lng.GetString("DeleteAll"), "", MessageBoxButton.YesNo) != MessageBoxResult.Yes) return;
                 owner.Prg.Rungs.Remove(owner.SelectedRung);
                 owner.SelectedRung = null;
             }
@@ -49,29 +49,29 @@ namespace plcsim.LDFBD
 
         public override void Click()
         {
-            rung r = new rung(base.owner.Prg);
-            base.owner.Prg.Rungs.Insert(base.owner.Prg.Rungs.IndexOf(base.owner.SelectedRung), r);
-            base.owner.rungList.SelectedItem = r;
-            base.owner.ToolWnd.updateTools();
+            rung r = new rung(owner.Prg);
+            owner.Prg.Rungs.Insert(owner.Prg.Rungs.IndexOf(owner.SelectedRung), r);
+            owner.rungList.SelectedItem = r;
+            owner.ToolWnd.updateTools();
         }
 
         public override void updateTool()
         {
-            if (base.owner.SelectedRung == null)
+            if (owner.SelectedRung == null)
             {
                 Enable = false;
                 return;
             }
-            bool n = false;
-            bool y = false;
+            bool fromSelected = false;
+            bool topFound = false;
             // A rung may be inserted only if the selected rung, or some rung after it, has a top
             // gate. This stops empty rungs from piling up at the end.
-            foreach (rung r in base.owner.Prg.Rungs)
+            foreach (rung r in owner.Prg.Rungs)
             {
-                if (r == base.owner.SelectedRung) n = true;
-                if (n && r.Topgate != null) y = true;
+                if (r == owner.SelectedRung) fromSelected = true;
+                if (fromSelected && r.Topgate != null) topFound = true;
             }
-            Enable = y;
+            Enable = topFound;
         }
     }
 
@@ -84,25 +84,25 @@ namespace plcsim.LDFBD
 
         public override void Click()
         {
-            rung r = base.owner.SelectedRung;
-            int index = base.owner.Prg.Rungs.IndexOf(r);
-            base.owner.Prg.Rungs.Remove(r);
+            rung r = owner.SelectedRung;
+            int index = owner.Prg.Rungs.IndexOf(r);
+            owner.Prg.Rungs.Remove(r);
             // The rung is removed before it is reinserted, so index - 1 is its slot before the
             // previous rung.
-            base.owner.Prg.Rungs.Insert(index - 1, r);
-            base.owner.rungList.SelectedItem = r;
-            base.owner.ToolWnd.updateTools();
+            owner.Prg.Rungs.Insert(index - 1, r);
+            owner.rungList.SelectedItem = r;
+            owner.ToolWnd.updateTools();
         }
 
         public override void updateTool()
         {
-            if (base.owner.SelectedRung == null)
+            if (owner.SelectedRung == null)
             {
                 Enable = false;
                 return;
             }
             // The first rung cannot move up, and the last rung stays fixed at the end.
-            Enable =  base.owner.Prg.Rungs.IndexOf( base.owner.SelectedRung) > 0  &&  base.owner.Prg.Rungs.IndexOf(base.owner.SelectedRung) < base.owner.Prg.Rungs.Count - 1;
+            Enable =  owner.Prg.Rungs.IndexOf( owner.SelectedRung) > 0  &&  owner.Prg.Rungs.IndexOf(owner.SelectedRung) < owner.Prg.Rungs.Count - 1;
         }
     }
 
@@ -115,24 +115,24 @@ namespace plcsim.LDFBD
 
         public override void Click()
         {
-            rung r = base.owner.SelectedRung;
-            int index = base.owner.Prg.Rungs.IndexOf(r);
-            base.owner.Prg.Rungs.Remove(r);
+            rung r = owner.SelectedRung;
+            int index = owner.Prg.Rungs.IndexOf(r);
+            owner.Prg.Rungs.Remove(r);
             // After removal, index + 1 places the rung just after the rung that followed it.
-            base.owner.Prg.Rungs.Insert(index + 1, r);
-            base.owner.rungList.SelectedItem = r;
-            base.owner.ToolWnd.updateTools();
+            owner.Prg.Rungs.Insert(index + 1, r);
+            owner.rungList.SelectedItem = r;
+            owner.ToolWnd.updateTools();
         }
 
         public override void updateTool()
         {
-            if (base.owner.SelectedRung == null)
+            if (owner.SelectedRung == null)
                 { Enable = false;
               return;
             }
             // Count - 2 keeps the rung from moving down into the last slot, which stays fixed at
             // the end.
-            Enable = base.owner.Prg.Rungs.IndexOf(base.owner.SelectedRung) < base.owner.Prg.Rungs.Count - 2;
+            Enable = owner.Prg.Rungs.IndexOf(owner.SelectedRung) < owner.Prg.Rungs.Count - 2;
         }
     }
     
@@ -204,8 +204,7 @@ namespace plcsim.LDFBD
                     {
                         OutGate_bool o2 = (OutGate_bool)owner.Prg.Plugin.GetGateCreator("BoolOUT").create(owner.SelectedRung);
                         pin_base p = owner.SelectedRung.TheSelectedPin;
-                        // Topgate is cleared before rewiring and set again after it. Presumably
-                        // its setter reacts to the wiring, which this order keeps consistent.
+                        // Topgate is cleared before rewiring and set again after it.
                         owner.SelectedRung.Topgate = null;
                         p.connect(o2.Pin);
                         owner.SelectedRung.Topgate = o2;
