@@ -122,7 +122,7 @@ namespace plcsim.LDFBD {
               // Offer a pin only when this contact's signal first enters a logic_and as that
               // gate's last input. Otherwise pass null.
               if (lx.Src[lx.Src.Count - 1] != pin.Signal.Dst[0] ||
-                 !(lx is plcsim.LDFBD.logic_and)) {
+                 !(lx is logic_and)) {
                 pin= null;
                 }
               else {

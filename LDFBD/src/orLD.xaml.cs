@@ -12,7 +12,7 @@ namespace plcsim.LDFBD
     /// <summary>
     /// Logic element between two lines LD-FBD (Or)
     /// </summary>
-    public partial class orLD : UserControl, INotifyPropertyChanged, System.Windows.Markup.IComponentConnector
+    public partial class orLD : UserControl, INotifyPropertyChanged
     {
         /// <summary>
         /// Create standard object. Do not use!!

@@ -12,7 +12,7 @@ namespace plcsim.LDFBD
     /// <summary>
     /// Output element to a LD-FBD (Output)
     /// </summary>
-    public partial class outputLD : UserControl, System.Windows.Markup.IComponentConnector, INotifyPropertyChanged
+    public partial class outputLD : UserControl, INotifyPropertyChanged
     {
         /// <summary>
         /// Standard Constructor. Don't use!!
