@@ -40,10 +40,10 @@ namespace plcsim.LDFBD_Analog_base_EN
             switch (prop)
             {
                 case "P_IN":
-                    p_IN.R = (IO_int)Sim.getIO(Sim.Type_int, file, ((lang)Owner.Owner).ProgramBlock.LocalVariables);
+                    p_IN.R = (IO_int)Sim.getIO(Sim.Type_int, file, Owner.Owner.ProgramBlock.LocalVariables);
                     return true;
                 case "P_Q":
-                    p_Q.R = (IO_int)Sim.getIO(Sim.Type_int, file, ((lang)Owner.Owner).ProgramBlock.LocalVariables);
+                    p_Q.R = (IO_int)Sim.getIO(Sim.Type_int, file, Owner.Owner.ProgramBlock.LocalVariables);
                     return true;
             }
             return base.load(prop, file);

@@ -42,13 +42,13 @@ namespace plcsim.LDFBD_Analog_base_EN
             switch (prop)
             {
                 case "P_IN1":
-                    p_IN1.R = (IO_int)Sim.getIO(Sim.Type_int, file, ((lang)Owner.Owner).ProgramBlock.LocalVariables);
+                    p_IN1.R = (IO_int)Sim.getIO(Sim.Type_int, file, Owner.Owner.ProgramBlock.LocalVariables);
                     return true;
                 case "P_IN2":
-                    p_IN2.R = (IO_int)Sim.getIO(Sim.Type_int, file, ((lang)Owner.Owner).ProgramBlock.LocalVariables);
+                    p_IN2.R = (IO_int)Sim.getIO(Sim.Type_int, file, Owner.Owner.ProgramBlock.LocalVariables);
                     return true;
                 case "P_Q":
-                    p_Q.R = (IO_int)Sim.getIO(Sim.Type_int, file, ((lang)Owner.Owner).ProgramBlock.LocalVariables);
+                    p_Q.R = (IO_int)Sim.getIO(Sim.Type_int, file, Owner.Owner.ProgramBlock.LocalVariables);
                     return true;
             }
             return base.load(prop, file);

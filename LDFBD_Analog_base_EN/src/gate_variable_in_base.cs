@@ -42,11 +42,11 @@ namespace plcsim.LDFBD_Analog_base_EN
         /// </summary>
         public void AddNewInputIO(int? index, IO_int io)
         {
-            IOref_int iorefSPD = new IOref_int(Owner.OnModified) { R = io };
+            IOref_int ioref = new IOref_int(Owner.OnModified) { R = io };
             if (!index.HasValue)
-                p_IN.Add(iorefSPD);
+                p_IN.Add(ioref);
             else
-                p_IN.Insert(index.Value, iorefSPD);
+                p_IN.Insert(index.Value, ioref);
         }
 
         public override void save(plfile_save file)
@@ -64,10 +64,10 @@ namespace plcsim.LDFBD_Analog_base_EN
             switch (prop)
             {
                 case "P_IN":
-                    AddNewInputIO(null, (IO_int)Sim.getIO(Sim.Type_int, file, ((lang)Owner.Owner).ProgramBlock.LocalVariables));
+                    AddNewInputIO(null, (IO_int)Sim.getIO(Sim.Type_int, file, Owner.Owner.ProgramBlock.LocalVariables));
                     return true;
                 case "P_Q":
-                    p_Q.R = (IO_int)Sim.getIO(Sim.Type_int, file, ((lang)Owner.Owner).ProgramBlock.LocalVariables);
+                    p_Q.R = (IO_int)Sim.getIO(Sim.Type_int, file, Owner.Owner.ProgramBlock.LocalVariables);
                     return true;
             }
             return base.load(prop, file);
@@ -144,19 +144,17 @@ namespace plcsim.LDFBD_Analog_base_EN
                     values.Add(p.R.Value);
                 }
             }
+            short erg;
+            // When calc returns false, Q is left unchanged.
+            if (calc(values, out erg))
             {
-                short erg;
-                // When calc returns false, Q is left unchanged.
-                if (calc(values, out erg))
+                if (P_Q.R != null)
                 {
-                    if (P_Q.R != null)
-                    {
-                        P_Q.R.Value = erg;
-                    }
-                    return true;
+                    P_Q.R.Value = erg;
                 }
-                return false;
+                return true;
             }
+            return false;
         }
 
         protected override void monitorBlock(object instChild, pin_base parent)
