@@ -46,7 +46,7 @@ namespace plcsim.LDFBD_Compare {
         /// (x1,y1)-(x2,y2). Touching edges count. Expects x1 &lt;= x2 and y1 &lt;= y2.
         /// </summary>
         public bool hitTest(FrameworkElement reference, double x1, double y1, double x2, double y2) {
-            GeneralTransform tr = this.bk.TransformToAncestor(reference);;
+            GeneralTransform tr = this.bk.TransformToAncestor(reference);
             Point p1 = tr.Transform(new Point(0.0, 0.0));
             Point p2 = tr.Transform(new Point(this.bk.ActualWidth, this.bk.ActualHeight));
             return p1.X <= x2 && p2.X >= x1 && p1.Y <= y2 && p2.Y >= y1;
@@ -132,27 +132,27 @@ namespace plcsim.LDFBD_Compare {
                 if (owner.SelectedPinOLD) {
                     owner.Owner.clearSelectionLD();
                 } else {
-                    pin_bool drag_pin = owner.Pin;
-                    if (drag_pin != null && drag_pin.Signal != null) {
-                        logic drag_att = drag_pin.Signal.Dst[0].Owner as logic;
-                        if (drag_att != null) {
+                    pin_bool pin = owner.Pin;
+                    if (pin != null && pin.Signal != null) {
+                        logic gate = pin.Signal.Dst[0].Owner as logic;
+                        if (gate != null) {
                             // Follow the output only when its first destination is the last input
                             // of an AND; then offer that AND's output instead. If that output
                             // feeds further logic, nothing is offered. Dst[0] and Src[Count - 1]
                             // assume at least one destination and one input.
-                            if (!((drag_att.Src[drag_att.Src.Count - 1] == drag_pin.Signal.Dst[0]) && (drag_att is logic_and))) {
-                                drag_pin = null;
+                            if (!((gate.Src[gate.Src.Count - 1] == pin.Signal.Dst[0]) && (gate is logic_and))) {
+                                pin = null;
                             } else {
-                                drag_pin = drag_att.Dst;
-                                if (drag_pin.Signal != null && drag_pin.Signal.Dst[0].Owner is logic) {
-                                    drag_pin = null;
+                                pin = gate.Dst;
+                                if (pin.Signal != null && pin.Signal.Dst[0].Owner is logic) {
+                                    pin = null;
                                 }
                             }
                         }
                     }
 
-                    // A null drag pin means the output is selected without a partner pin.
-                    owner.Owner.setSelectionLDpin(this.owner, drag_pin, "SelectedPinOLD", null);
+                    // A null pin means the output is selected without a partner pin.
+                    owner.Owner.setSelectionLDpin(this.owner, pin, "SelectedPinOLD", null);
                 }
             } catch (Exception ex) {
                 this.owner.Sim.DisplayException(ex);

@@ -26,7 +26,7 @@ namespace plcsim.LDFBD_Compare
 		public gate_compare(rung Owner,gate_type Type,Main M) : base(Owner,Type)
 		{
 			m=M;
-			Pin=new pin_bool(this,LDFBD.pin_base.direction.output);
+			Pin=new pin_bool(this,pin_base.direction.output);
 			ld=new compareLD(this);
 		}
 
