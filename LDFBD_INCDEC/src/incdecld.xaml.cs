@@ -32,10 +32,7 @@ namespace plcsim.LDFBD_INCDEC
             Point p1 = bkb.TransformToAncestor(reference).Transform(new Point(0.0, 0.0));
             Point p2 = bkb.TransformToAncestor(reference).Transform(new Point(bkb.ActualWidth, bkb.ActualHeight));
 
-            if (p1.X <= x2 && p2.X >= x1 && p1.Y <= y2 && p2.Y >= y1)
-                return true;
-            else
-                return false;
+            return p1.X <= x2 && p2.X >= x1 && p1.Y <= y2 && p2.Y >= y1;
         }
 
         private void PinEN_Click(object sender, MouseButtonEventArgs e)

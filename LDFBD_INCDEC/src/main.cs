@@ -78,7 +78,7 @@ namespace plcsim.LDFBD_INCDEC
                 case "P_Q":
                     // The target variable is resolved against the local variables of the program
                     // block that owns this rung.
-                    p_Q.R = (IO_int)Sim.getIO(Sim.Type_int, file, ((lang)Owner.Owner).ProgramBlock.LocalVariables);
+                    p_Q.R = (IO_int)Sim.getIO(Sim.Type_int, file, Owner.Owner.ProgramBlock.LocalVariables);
                     return true;
                 default:
                     return base.load(prop, file);
