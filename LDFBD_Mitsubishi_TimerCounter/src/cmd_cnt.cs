@@ -24,11 +24,11 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
         {
             // The gate is looked up by the "Counter_M" type id, which must match
             // gate_counter_type.TypeId.
-            gate_counter nic = (gate_counter)m.LF.The_plugin.GetGateCreator("Counter_M").create(owner.SelectedRung);
+            gate_counter g = (gate_counter)m.LF.The_plugin.GetGateCreator("Counter_M").create(owner.SelectedRung);
             switch (curr_m)
             {
                 case mode.top:
-                    owner.SelectedRung.Topgate = nic;
+                    owner.SelectedRung.Topgate = g;
                     break;
                 case mode.selpin:
                     LDFBD.pin_bool pin_bool = (LDFBD.pin_bool)owner.SelectedRung.TheSelectedPin;
@@ -43,10 +43,10 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
                                 if (src_pin != null)
                                 {
                                     src_pin.disconnect();
-                                    nic.Pin_in.connect(src_pin);
+                                    g.Pin_in.connect(src_pin);
                                 }
                             }
-                            nic.Pin_Q.connect(pin_bool);
+                            g.Pin_Q.connect(pin_bool);
                             break;
                         // On an output pin the counter goes after it; only the first destination
                         // of the signal is moved to the counter output.
@@ -55,21 +55,21 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
                             {
                                 LDFBD.pin_base dst_pin = pin_bool.Signal.Dst[0];
                                 pin_bool.disconnect();
-                                nic.Pin_Q.connect(dst_pin);
+                                g.Pin_Q.connect(dst_pin);
                             }
                             else
                             {
                                 // With no signal on the output pin, the counter becomes the rung's
                                 // top gate.
-                                owner.SelectedRung.Topgate = nic;
+                                owner.SelectedRung.Topgate = g;
                             }
-                            nic.Pin_in.connect(pin_bool);
+                            g.Pin_in.connect(pin_bool);
                             break;
                     }
                     break;
             }
             // Selects the new counter's output so a following insert continues from it.
-            owner.SelectedRung.setSelectionLDpin(nic, nic.Pin_Q, "SelectedPinQLD", null);
+            owner.SelectedRung.setSelectionLDpin(g, g.Pin_Q, "SelectedPinQLD", null);
             owner.SelectedRung.OnModified();
         }
 

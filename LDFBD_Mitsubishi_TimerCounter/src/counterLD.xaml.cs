@@ -6,7 +6,7 @@ using System.Windows.Media;
 namespace plcsim.LDFBD_Mitsubishi_TimerCounter
 {
     /// <summary>
-    /// counterLD.xaml 的交互逻辑
+    /// Interaction logic for counterLD.xaml
     /// </summary>
     public partial class counterLD
     {
@@ -38,8 +38,8 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
         {
             // The box runs from the top-left of wt to the bottom-right of wb, in reference
             // coordinates. Both elements must already be laid out under reference.
-            Point p1 = wt.TransformToAncestor((Visual)reference).Transform(new Point(0, 0));
-            Point p2 = wb.TransformToAncestor((Visual)reference).Transform(new Point(wb.ActualWidth, wb.ActualHeight));
+            Point p1 = wt.TransformToAncestor(reference).Transform(new Point(0, 0));
+            Point p2 = wb.TransformToAncestor(reference).Transform(new Point(wb.ActualWidth, wb.ActualHeight));
             // Inclusive overlap test, so touching edges count as a hit. For example, a box
             // spanning 10..50 hits a query of 50..80 but not 51..80.
             return p1.X <= x2 && p2.X >= x1 && p1.Y <= y2 && p2.Y >= y1;

@@ -6,14 +6,12 @@ using plcsim;
 using plcsim.LDFBD;
 using DrasaRia.PLFile;
 
-using GateType = plcsim.LDFBD.gate_type;
-
 namespace plcsim.LDFBD_Mitsubishi_TimerCounter
 {
     /// <summary>
     /// Factory registered under "Counter_M"; cmd_cnt looks the gate up by this id.
     /// </summary>
-    public class gate_counter_type : GateType
+    public class gate_counter_type : gate_type
     {
         public Main m;
         public gate_counter_type(Main M)
@@ -56,7 +54,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
         private double statusTE;
         #endregion
 
-        public gate_counter(rung Owner, GateType Type, Main M)
+        public gate_counter(rung Owner, gate_type Type, Main M)
             : base(Owner, Type)
         {
             this.m = M;
@@ -104,10 +102,10 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
                 case "IO":
                     // Variables are resolved against the program block's local variables of the
                     // owning language.
-                    this.IO = (IO_counter)Sim.getIO(m.Type_counter, file, ((lang)Owner.Owner).ProgramBlock.LocalVariables);
+                    this.IO = (IO_counter)Sim.getIO(m.Type_counter, file, Owner.Owner.ProgramBlock.LocalVariables);
                     return true;
                 case "PV":
-                    this.PV = (IO_int)Sim.getIO(Sim.Type_int, file, ((lang)Owner.Owner).ProgramBlock.LocalVariables);
+                    this.PV = (IO_int)Sim.getIO(Sim.Type_int, file, Owner.Owner.ProgramBlock.LocalVariables);
                     return true;
 
             }
@@ -256,7 +254,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter
             if (pv < 0) pv = 0;
             if (data.cv > pv) data.cv = pv;
 
-            // With PV 0, Q is true unless edges arrive... cv is clamped to 0, so Q is always true.
+            // With PV 0, cv is clamped to 0, so Q is always true.
             bool Q_val = data.cv == pv;
 
             if (io != null) io.setQval(Q_val);

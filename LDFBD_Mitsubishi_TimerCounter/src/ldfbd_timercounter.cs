@@ -23,7 +23,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter {
     internal Dictionary<uint, IO_counter> io_counter = new Dictionary<uint, IO_counter>();
 
     public Main(plcsim.PLCsim Sim, plfile_load init) : base(Sim) {
-      this.lng = new LngInfo(Sim, "LDFBD_Mitsubishi_TimerCounter.Res", typeof(plcsim.LDFBD_Mitsubishi_TimerCounter.Main).Assembly);
+      this.lng = new LngInfo(Sim, "LDFBD_Mitsubishi_TimerCounter.Res", typeof(Main).Assembly);
       Trace.WriteLine("plcsim.LDFBD_Mitsubishi_TimerCounter.Main.Main(string) called");
 
       // Only the first language that is an ldfbd_type is used.
@@ -553,7 +553,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter {
     #endregion
 
     public override void deleteLD() {
-      base.deleteGateConnectLD(Pin_in, Pin_Q);
+      deleteGateConnectLD(Pin_in, Pin_Q);
     }
 
     public override void setSelectionDragLD(FrameworkElement reference, double x1, double y1, double x2, double y2, pin_base parent) {
@@ -590,7 +590,7 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter {
 
       // Output needs both the elapsed time and a live input, so it turns off at once when the
       // input drops even though time is reset the same cycle.
-      bool output = d.time == value ? input : false;
+      bool output = d.time == value && input;
 
       if (this.io != null) this.io.setQval(output);
       if (Pin_Q.Signal != null) {
@@ -700,8 +700,8 @@ namespace plcsim.LDFBD_Mitsubishi_TimerCounter {
     public override void parseRung(pin_base pin, gate.parseRungCallback fIn, gate.parseRungCallback fOut, object data) {
       base.parseRung(pin, fIn, fOut, data);
       // Q is walked before the input; this order is what the base rung parser receives.
-      base.parseRungOut(this.Pin_Q, pin, fIn, fOut, data);
-      base.parseRungOut(this.Pin_in, pin, fIn, fOut, data);
+      parseRungOut(this.Pin_Q, pin, fIn, fOut, data);
+      parseRungOut(this.Pin_in, pin, fIn, fOut, data);
     }
   }
 
