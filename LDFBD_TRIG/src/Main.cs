@@ -74,9 +74,8 @@ namespace plcsim.LDFBD_TRIG {
 
 
     public gate_trig( plcsim.LDFBD.rung Owner, plcsim.LDFBD.gate_type Type, Main M ): base( Owner, Type ) {
-      // This assigns the field to itself, so the gate starts in rising_edge, the enum default. The
-      // real mode comes later from load or from cmd_trig.Click.
-      mode=Mode;
+      // The gate starts in rising_edge, the enum default. The real mode comes later from load or
+      // from cmd_trig.Click.
       m=M;
       this.Pin_in=new plcsim.LDFBD.pin_bool( this, plcsim.LDFBD.pin_base.direction.input );
       this.Pin_Q=new plcsim.LDFBD.pin_bool( this, plcsim.LDFBD.pin_base.direction.output );
