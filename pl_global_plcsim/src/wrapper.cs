@@ -29,9 +29,9 @@ namespace pl_global_plcsim
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 #region destroy managed
 
@@ -73,21 +73,21 @@ namespace pl_global_plcsim
             String key, String value
         )
         {
-            var _key = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(key).ToPointer();
-            var _value = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(value).ToPointer();
+            var _key = Marshal.StringToHGlobalUni(key).ToPointer();
+            var _value = Marshal.StringToHGlobalUni(value).ToPointer();
             Module1.object_global_plcsim_set_config_string(owner, (char*)_key, (char*)_value);
             // Both buffers are freed as soon as the native call returns, so the native side has to
             // copy key and value rather than keep the pointers.
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(new IntPtr(_key));
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(new IntPtr(_value));
+            Marshal.FreeHGlobal(new IntPtr(_key));
+            Marshal.FreeHGlobal(new IntPtr(_value));
         }
         public override unsafe String GetConfigString(
             String key
         )
         {
-            var _key = System.Runtime.InteropServices.Marshal.StringToHGlobalUni(key).ToPointer();
+            var _key = Marshal.StringToHGlobalUni(key).ToPointer();
             char* result = Module1.object_global_plcsim_get_config_string(owner, (char*)_key);
-            System.Runtime.InteropServices.Marshal.FreeHGlobal(new IntPtr(_key));
+            Marshal.FreeHGlobal(new IntPtr(_key));
             String tmpResult = (result == null) ? null : new String(result);
             // The result pointer is only read while the native side holds its lock, so the copy
             // into a managed string must happen before this unlock. A null result skips the copy
