@@ -107,7 +107,7 @@ namespace plcsim.Transfer_Mitsubishi_TimerCounter
                 if (m.ReadIo(tr) == comwrapper.MI_FAIL)
                     throw new MonitorCommunicationFailedException();
                 foreach (IO_timer io in m.ios)
-                    io.Q.Value = !(m.Data[io.Nr - m.Value] == 0);
+                    io.Q.Value = m.Data[io.Nr - m.Value] != 0;
             }
             foreach (ioInfo<IO_timer> m in monitor_Tv)
             {
@@ -125,7 +125,7 @@ namespace plcsim.Transfer_Mitsubishi_TimerCounter
                 if (m.ReadIo(tr) == comwrapper.MI_FAIL)
                     throw new MonitorCommunicationFailedException();
                 foreach (IO_counter io in m.ios)
-                    io.Q.Value = !(m.Data[io.Nr - m.Value] == 0);
+                    io.Q.Value = m.Data[io.Nr - m.Value] != 0;
             }
             foreach (ioInfo<IO_counter> m in monitor_Cv)
             {

@@ -13,7 +13,7 @@ namespace plcsim.Transfer_Mitsubishi_TimerCounter
             transfer t = (transfer)tr;
             // Without an assigned IO, one is taken from the timer area, so the coil and the Q
             // contact below use the same number S.
-            IO S = IO != null ? IO : Sim.getIO((datatype)M.Type_timer, dataArea.PLC_Timer_M);
+            IO S = IO != null ? IO : Sim.getIO(M.Type_timer, dataArea.PLC_Timer_M);
             Pin_in.Signal.transfer(Pin_in, tr);
             t.writeRung(8);
             t.writeRung(0);
@@ -21,7 +21,7 @@ namespace plcsim.Transfer_Mitsubishi_TimerCounter
             t.transferIO(S);
             t.writeRung((byte)(t.IsAsys ? 0x21 : 0x2E));
             t.writeRung(0x4E);
-            t.transferIO((IO)PT);
+            t.transferIO(PT);
             // Only the non-IsAsys format adds two zero bytes after the preset, so the two formats
             // differ in length.
             if (!t.IsAsys) { t.writeRung(0); t.writeRung(0); }
@@ -44,7 +44,7 @@ namespace plcsim.Transfer_Mitsubishi_TimerCounter
         public override void transfer(pin_base parent, transferRoutine tr)
         {
             transfer t = (transfer)tr;
-            IO S = IO != null ? IO : Sim.getIO((datatype)M.Type_counter, dataArea.PLC_Counter_);
+            IO S = IO != null ? IO : Sim.getIO(M.Type_counter, dataArea.PLC_Counter_);
             Pin_in.Signal.transfer(Pin_in, tr);
             t.writeRung(8);
             t.writeRung(0);
@@ -53,7 +53,7 @@ namespace plcsim.Transfer_Mitsubishi_TimerCounter
             t.writeRung((byte)(t.IsAsys ? 0x21 : 0x2E));
             t.writeRung(0x4E);
             //transfer the PV
-            t.transferIO((IO)PV);
+            t.transferIO(PV);
             if (!t.IsAsys) { t.writeRung(0); t.writeRung(0); }
             t.endRung();
             // The reset rung is written only when RST is connected, and targets the same counter
