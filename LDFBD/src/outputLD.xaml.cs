@@ -59,14 +59,14 @@ namespace plcsim.LDFBD
                 {
                     if (input != null)
                     {
-                        the_panel.Children.Remove((UIElement)input);
+                        the_panel.Children.Remove(input);
                     }
 
                     if (value != null)
                     {
                         // Index 0 puts the element first in the horizontal panel, ahead of
                         // ioNameCtrl. The previous one is removed first, so only one is shown.
-                        the_panel.Children.Insert(0, (UIElement)value);
+                        the_panel.Children.Insert(0, value);
                     }
 
                     input = value;
